@@ -15,10 +15,10 @@ namespace DragCanvasTest
             get { return itemName; }
             set
             {
-                // The event is never raised, so bound views do not see changes made after binding.
                 if (value != itemName)
                 {
                     itemName = value;
+                    NotifyPropertyChanged("ItemName");
                 }
             }
         }
@@ -32,12 +32,21 @@ namespace DragCanvasTest
                 if (value != imgSource)
                 {
                     imgSource = value;
+                    NotifyPropertyChanged("ImgSource");
                 }
             }
         }
 
         // Implement INotifyPropertyChanged members.
         public event PropertyChangedEventHandler PropertyChanged;
+
+        private void NotifyPropertyChanged(string propertyName)
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
     }
 
 }

@@ -101,9 +101,9 @@ namespace DragCanvasTest
         // Determine if a drop can be made at a destination.
         private void onDropQuery(object sender, DragDropQueryEventArgs e)
         {
-            // The payload type decides which source the drop came from; a null payload would throw
-            // here before the null checks below.
-            if (e.Options.Payload.GetType() == typeof(ImageItem))
+            // The payload type decides which source the drop came from; a null payload (nothing
+            // selected) goes to the Image branch and is refused.
+            if (e.Options.Payload?.GetType() == typeof(ImageItem))
             {   // Drop is coming from the ListBox.
                 ImageItem payLoad = e.Options.Payload as ImageItem;
                 e.QueryResult = (payLoad != null);
