@@ -230,11 +230,12 @@ namespace DragCanvasTest
                 if (e.Options.Status == DragStatus.DropComplete)
                 {
 
-                    // Only an image arriving from a different canvas is added; it starts at 0,0
-                    // and the block below then positions it.
+                    // Only an image arriving from a different canvas is moved; it is taken off
+                    // the source canvas and starts at 0,0.
                     if (!canvasDest.Children.Contains(img) && canvasSource != canvasDest) // If the image is in the process of being dragged within the source,
                                                               //  take it out the initial drop of the moving image. Doing so will render it invisible
                     {
+                        canvasSource.Children.Remove(img);
                         canvasDest.Children.Add(img);
                         img.SetValue(Canvas.TopProperty, 0.0);
                         img.SetValue(Canvas.LeftProperty, 0.0);

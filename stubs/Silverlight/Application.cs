@@ -120,7 +120,7 @@ namespace System.Windows
             if (t == typeof(Brush))
                 return new SolidColorBrush((Color)typeof(Colors).GetProperty(v).GetValue(null));
             if (t == typeof(GridLength))
-                return v == "*" ? new GridLength(1, GridUnitType.Star) : new GridLength(double.Parse(v, CultureInfo.InvariantCulture));
+                return new GridLength { IsStar = v == "*", Value = v == "*" ? 1 : double.Parse(v, CultureInfo.InvariantCulture) };
             return t.IsEnum ? Enum.Parse(t, v) : Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
         }
 
@@ -162,7 +162,7 @@ namespace System.Windows.Browser
 
     public class HtmlWindow
     {
-        internal TextWriter Out = Console.Out;
+        internal TextWriter Out;
 
         public void Eval(string code) => Out.WriteLine("page: " + code);
     }

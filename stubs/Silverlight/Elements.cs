@@ -16,14 +16,10 @@ namespace System.Windows
         public double X, Y;
     }
 
-    public enum GridUnitType { Pixel, Star }
-
     public struct GridLength
     {
-        public GridLength(double value, GridUnitType type = GridUnitType.Pixel) => (Value, IsStar) = (value, type == GridUnitType.Star);
-
-        public double Value { get; }
-        public bool IsStar { get; }
+        internal double Value;
+        internal bool IsStar;
     }
 
     public class DependencyProperty
@@ -31,7 +27,7 @@ namespace System.Windows
         internal Type PropertyType;
         internal object DefaultValue;
 
-        public static DependencyProperty RegisterAttached(string name, Type propertyType, Type ownerType, object defaultValue) =>
+        public static DependencyProperty RegisterAttached(Type propertyType, object defaultValue) =>
             new DependencyProperty { PropertyType = propertyType, DefaultValue = defaultValue };
     }
 
@@ -109,6 +105,8 @@ namespace System.Windows.Controls
 
         protected override void InsertItem(int index, UIElement item)
         {
+            if (((FrameworkElement)item).Parent != null)
+                throw new InvalidOperationException();
             base.InsertItem(index, item);
             ((FrameworkElement)item).Parent = owner;
         }
@@ -135,15 +133,15 @@ namespace System.Windows.Controls
 
     public class Grid : Panel
     {
-        public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached("Column", typeof(int), typeof(Grid), 0);
+        public static readonly DependencyProperty ColumnProperty = DependencyProperty.RegisterAttached(typeof(int), 0);
 
         public List<ColumnDefinition> ColumnDefinitions { get; } = new List<ColumnDefinition>();
     }
 
     public class Canvas : Panel
     {
-        public static readonly DependencyProperty LeftProperty = DependencyProperty.RegisterAttached("Left", typeof(double), typeof(Canvas), 0.0);
-        public static readonly DependencyProperty TopProperty = DependencyProperty.RegisterAttached("Top", typeof(double), typeof(Canvas), 0.0);
+        public static readonly DependencyProperty LeftProperty = DependencyProperty.RegisterAttached(typeof(double), 0.0);
+        public static readonly DependencyProperty TopProperty = DependencyProperty.RegisterAttached(typeof(double), 0.0);
     }
 
     public class UserControl : FrameworkElement

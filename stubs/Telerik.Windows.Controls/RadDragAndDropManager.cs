@@ -41,8 +41,8 @@ namespace Telerik.Windows.Controls.DragDrop
     // One drag at a time, as there is one mouse.
     public static class RadDragAndDropManager
     {
-        public static readonly DependencyProperty AllowDragProperty = DependencyProperty.RegisterAttached("AllowDrag", typeof(bool), typeof(RadDragAndDropManager), false);
-        public static readonly DependencyProperty AllowDropProperty = DependencyProperty.RegisterAttached("AllowDrop", typeof(bool), typeof(RadDragAndDropManager), false);
+        public static readonly DependencyProperty AllowDragProperty = DependencyProperty.RegisterAttached(typeof(bool), false);
+        public static readonly DependencyProperty AllowDropProperty = DependencyProperty.RegisterAttached(typeof(bool), false);
 
         static readonly Dictionary<UIElement, EventHandler<DragDropQueryEventArgs>> dragQuery = new(), dropQuery = new();
         static readonly Dictionary<UIElement, EventHandler<DragDropEventArgs>> dragInfo = new(), dropInfo = new();

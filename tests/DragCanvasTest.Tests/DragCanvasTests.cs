@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using SilverlightHost;
+using Telerik.Windows.Controls.DragDrop;
 using Xunit;
 
 namespace DragCanvasTest.Tests
@@ -80,6 +81,7 @@ namespace DragCanvasTest.Tests
             Assert.DoesNotContain("page:", screen.ToString());
         }
 
+        // Then onto a second canvas, laid over the list.
         [Fact]
         public void APlacedImageMovesWithThePointer()
         {
@@ -90,6 +92,13 @@ namespace DragCanvasTest.Tests
             Input("down 410 290", "move 510 340", "up 510 340");
             Assert.Same(image, Assert.Single(Canvas.Children));
             Assert.Equal((left + 100, top + 50), ((double)image.GetValue(Canvas.LeftProperty), (double)image.GetValue(Canvas.TopProperty)));
+
+            var other = new Canvas();
+            other.SetValue(RadDragAndDropManager.AllowDropProperty, true);
+            ((Grid)Page.Content).Children.Add(other);
+            Input("down 510 340", "move 100 300", "up 100 300");
+            Assert.Same(image, Assert.Single(other.Children));
+            Assert.Empty(Canvas.Children);
         }
     }
 }
