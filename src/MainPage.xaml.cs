@@ -123,7 +123,6 @@ namespace DragCanvasTest
         {
             if (e.Options.Source.GetType() == typeof(ListBox))
             {
-                ListBox listBoxSource = e.Options.Source as ListBox;
                 ImageItem imgItemContent = e.Options.Payload as ImageItem;
 
                 if (e.Options.Status == DragStatus.DragComplete)
@@ -161,7 +160,6 @@ namespace DragCanvasTest
         {
             if (e.Options.Source.GetType() == typeof(ListBox))
             {
-                ListBox listBoxSource = e.Options.Source as ListBox;
                 Canvas canvasDest = e.Options.Destination as Canvas;
                 ImageItem imgItemContent = e.Options.Payload as ImageItem;
 
@@ -249,10 +247,10 @@ namespace DragCanvasTest
                         double origImageTop = Convert.ToDouble(img.GetValue(Canvas.TopProperty)); // Original Image Top                        
                         double origImageLeft = Convert.ToDouble(img.GetValue(Canvas.LeftProperty)); // Original Image Left                        
                         // Calculate new position
-                        img.SetValue(Canvas.TopProperty, Convert.ToDouble(thisMousePointerPosition.Y - (origMousePointerPosition.Y - origImageTop)));
+                        img.SetValue(Canvas.TopProperty, thisMousePointerPosition.Y - (origMousePointerPosition.Y - origImageTop));
                         // Keeps the pointer's offset within the image from drag start: pointer
                         // from 120 to 200 with Left 100 gives 200 - (120 - 100) = 180.
-                        img.SetValue(Canvas.LeftProperty, Convert.ToDouble(thisMousePointerPosition.X - (origMousePointerPosition.X - origImageLeft)));
+                        img.SetValue(Canvas.LeftProperty, thisMousePointerPosition.X - (origMousePointerPosition.X - origImageLeft));
                     }
                 }
                 
