@@ -79,7 +79,7 @@ namespace DragCanvasTest
 
                     ContentControl dragCue = new ContentControl();
                     // The cue is a semi-transparent copy of the placed image at the same size.
-                    Image myImage = new Image() {
+                    Image cueImage = new Image() {
                         Source = imageSource.Source, 
                         Width = imageSource.Width, 
                         Height = imageSource.Height, 
@@ -87,7 +87,7 @@ namespace DragCanvasTest
                         Opacity = 0.7 
                     };
 
-                    dragCue.Content = myImage;
+                    dragCue.Content = cueImage;
                     e.Options.DragCue = dragCue;
                     e.Options.ArrowCue = RadDragAndDropManager.GenerateArrowCue();
                     e.QueryResult = true;
@@ -197,8 +197,8 @@ namespace DragCanvasTest
 
                     // The drag point is in root coordinates; subtracting the canvas origin
                     // converts it to canvas coordinates.
-                    GeneralTransform gf = canvasDest.TransformToVisual(Application.Current.RootVisual);
-                    Point offset = gf.Transform(new Point(0, 0));                
+                    GeneralTransform transform = canvasDest.TransformToVisual(Application.Current.RootVisual);
+                    Point offset = transform.Transform(new Point(0, 0));                
 
                     // Centers the 100x100 image on the pointer: with the pointer at Y 300 and the
                     // canvas at Y 50, Top = 300 - (50 + 50) = 200.
