@@ -81,7 +81,6 @@ namespace DragCanvasTest.Tests
             Assert.DoesNotContain("page:", screen.ToString());
         }
 
-        // Then onto a second canvas, laid over the list.
         [Fact]
         public void APlacedImageMovesWithThePointer()
         {
@@ -93,6 +92,7 @@ namespace DragCanvasTest.Tests
             Assert.Same(image, Assert.Single(Canvas.Children));
             Assert.Equal((left + 100, top + 50), ((double)image.GetValue(Canvas.LeftProperty), (double)image.GetValue(Canvas.TopProperty)));
 
+            // Then onto a second canvas, laid over the list.
             var other = new Canvas();
             other.SetValue(RadDragAndDropManager.AllowDropProperty, true);
             ((Grid)Page.Content).Children.Add(other);
